@@ -1,0 +1,48 @@
+using System.IO;
+using System.Xml.Serialization;
+
+namespace PelnoDor.Repository
+{
+    /// <summary>
+    /// XML save and load for any type that XmlSerializer can handle. The serializers come from one
+    /// shared factory.
+    /// </summary>
+    public static class DataSerializer
+    {
+        static XmlSerializerFactory xmlFactory = new XmlSerializerFactory();
+
+        public static T DeserializeNew<T>(string fileName)
+        {
+            // FileMode.Open throws if the file does not exist.
+            using (FileStream fileStream = File.Open(fileName, FileMode.Open))
+            {
+                XmlSerializer xmlSerializer = xmlFactory.CreateSerializer(typeof(T));
+                return (T) xmlSerializer.Deserialize(fileStream);
+            }
+        }
+
+        public static void Serialize<T>(T data, string fileName)
+        {
+            // File.Create overwrites an existing file. If serialization fails partway, the file is
+            // left truncated or incomplete.
+            using (FileStream fileStream = File.Create(fileName))
+            {
+                XmlSerializer xmlSerializer = xmlFactory.CreateSerializer(typeof(T));
+                xmlSerializer.Serialize(fileStream, data);
+                fileStream.Flush();
+                fileStream.Close();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Display names of the scheduled task types. The text itself is the value, so changing it
+    /// changes what is shown and compared.
+    /// </summary>
+    internal static class ScheduleTaskType
+    {
+        public static readonly string ReadCard = "Считать карту";
+        public static readonly string ReplaceBlock = "Калибровка тахографа";
+        public static readonly string Others = "Остальное";
+    }
+}

@@ -1,0 +1,11 @@
+namespace TorteVo.PSSC
+{
+    /// <summary>
+    /// Field order and uint widths mirror the native PC/SC struct, so do not reorder them.
+    /// </summary>
+    public struct SCARD_IO_REQUEST
+    {
+        public uint dwProtocol;
+        public uint cbPciLength;
+    }
+}

@@ -1,0 +1,12 @@
+namespace TorteVo.PSSC
+{
+    /// <summary>
+    /// The numbers must match the native PC/SC share-mode codes.
+    /// </summary>
+    public enum SCardShareMode
+    {
+        Exclusive = 1,
+        Shared = 2,
+        Direct = 3
+    }
+}

@@ -47,7 +47,7 @@ namespace EvvaZa.Services
             context.Partition.Identification = CreateAndReadItem<EF_Identification_Driver>(context);
             context.Partition.Card_Download = CreateAndReadItem<EF_Card_Download_Driver>(context);
 
-            context.Partition.Driving_Licence_Info = CreateAndReadItem<EF_Driving_Licence_Info>(context);
+            context.Partition.Driving_Licence_Info = CreateAndReadItem<EF_CardDrivingLicenceInformation>(context);
             context.Partition.Events_Data = CreateAndReadItem<EF_Events_Data>(context);
             context.Partition.Faults_Data = CreateAndReadItem<EF_Faults_Data>(context);
 

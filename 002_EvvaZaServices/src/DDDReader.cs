@@ -35,7 +35,7 @@ namespace EvvaZa.Services
             eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_VU_Cert, 2), typeof(EF_VU_Cert));
             eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_VU_Cert_Request, 2), typeof(EF_VU_Cert_Request));
             eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_Calibration, 2), typeof(EF_Calibration));
-            eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_WorkShop_Specific_Conditions, 2), typeof(EF_WorkShop_Specific_Conditions));
+            eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_Specific_Conditions, 2), typeof(EF_WorkShop_Specific_Conditions));
         }
 
         /// <summary>

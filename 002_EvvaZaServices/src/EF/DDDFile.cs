@@ -29,7 +29,7 @@ namespace EvvaZa.Services.EF
         public EF_Identification_Driver Identification { get; set; }
         public EF_Card_Download_Driver Card_Download { get; set; }
 
-        public EF_Driving_Licence_Info Driving_Licence_Info { get; set; }
+        public EF_CardDrivingLicenceInformation Driving_Licence_Info { get; set; }
         public EF_Events_Data Events_Data { get; set; }
         public EF_Faults_Data Faults_Data { get; set; }
 

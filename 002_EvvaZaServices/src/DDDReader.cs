@@ -29,6 +29,11 @@ namespace EvvaZa.Services
 
         static DDDReader()
         {
+            eFs.Add(TachoCardFiles.EF_Application_Identification, typeof(EF_Application_Identification));
+            eFs.Add(TachoCardFiles.EF_Card_Download, typeof(EF_Card_Download));
+            eFs.Add(TachoCardFiles.EF_Company_Activity_Data, typeof(EF_Company_Activity_Data));
+            eFs.Add(TachoCardFiles.EF_Controller_Activity_Data, typeof(EF_Controller_Activity_Data));
+            eFs.Add(TachoCardFiles.EF_Archive_Requests, typeof(EF_Archive_Requests));
             eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_Specific_Conditions, 1), typeof(EF_Specific_Conditions));
             eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_Temporary_Cert, 2), typeof(EF_Temporary_Cert));
             eFsByTypeOfTachographCardId.Add(new KeyValuePair<TachoCardFiles, int>(TachoCardFiles.EF_Cert_Request, 2), typeof(EF_Cert_Request));
@@ -39,15 +44,22 @@ namespace EvvaZa.Services
         }
 
         /// <summary>
-        /// The chain table is created lazily with double-checked locking. It is never filled here,
-        /// so every TREP lookup fails.
+        /// The chain table is created lazily with double-checked locking and filled with one chain
+        /// per TREP value.
         /// </summary>
         static bool TryGetPartitionReadingChain(int trep, out IPartitionReadingChain partitionReadingChain)
         {
             if (object.ReferenceEquals(rowPartitionReadingChains, null))
                 lock (typeof(DDDReader))
                     if (object.ReferenceEquals(rowPartitionReadingChains, null))
-                        rowPartitionReadingChains = new Dictionary<int, IPartitionReadingChain>();
+                        rowPartitionReadingChains = new Dictionary<int, IPartitionReadingChain>
+                        {
+                            { VU.TREP01.TREP01ReadingChain.TREP, new VU.TREP01.TREP01ReadingChain() },
+                            { VU.TREP01.TREP02ReadingChain.TREP, new VU.TREP01.TREP02ReadingChain() },
+                            { VU.TREP01.TREP03ReadingChain.TREP, new VU.TREP01.TREP03ReadingChain() },
+                            { VU.TREP01.TREP04ReadingChain.TREP, new VU.TREP01.TREP04ReadingChain() },
+                            { VU.TREP01.TREP05ReadingChain.TREP, new VU.TREP01.TREP05ReadingChain() },
+                        };
 
             return rowPartitionReadingChains.TryGetValue(trep, out partitionReadingChain);
         }

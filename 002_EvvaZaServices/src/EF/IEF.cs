@@ -4,6 +4,17 @@ using System.Xml.Serialization;
 
 namespace EvvaZa.Services.EF
 {
+    /// <summary>
+    /// A section read by DDDReader's section reader. XmlSerializer writes a list of them only when
+    /// the concrete classes are declared here.
+    /// </summary>
+    [XmlInclude(typeof(EF_Application_Identification)), XmlInclude(typeof(EF_Application_Identification_Header)),
+     XmlInclude(typeof(EF_Application_Identification_Driver)), XmlInclude(typeof(EF_Application_Identification_Workshop)),
+     XmlInclude(typeof(EF_Application_Identification_Control)), XmlInclude(typeof(EF_Application_Identification_Company)),
+     XmlInclude(typeof(EF_Card_Download)), XmlInclude(typeof(EF_Company_Activity_Data)), XmlInclude(typeof(EF_Controller_Activity_Data)),
+     XmlInclude(typeof(EF_Archive_Requests)), XmlInclude(typeof(EF_Calibration)), XmlInclude(typeof(EF_Cert_Request)),
+     XmlInclude(typeof(EF_Temporary_Cert)), XmlInclude(typeof(EF_VU_Cert)), XmlInclude(typeof(EF_VU_Cert_Request)),
+     XmlInclude(typeof(EF_WorkShop_Specific_Conditions))]
     public class IEF
     {
         public virtual bool Read(ReadingContext context)

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
-using PelnoDor.Models.DriverListModel;
+using static PelnoDor.Models.DriverListModel;
 
 namespace PelnoDor.Controls
 {

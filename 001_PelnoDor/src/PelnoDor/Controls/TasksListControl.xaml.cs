@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
-using PelnoDor.Models.TasksListModel;
+using static PelnoDor.Models.TasksListModel;
 
 namespace PelnoDor.Controls
 {

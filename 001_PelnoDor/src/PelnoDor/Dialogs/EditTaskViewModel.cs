@@ -9,8 +9,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using TorteVo.Client.Models;
-
 using PelnoDor.Infrastructure;
 using PelnoDor.Repository;
 
@@ -37,8 +35,8 @@ namespace PelnoDor.Dialogs
 			Types = new ObservableCollection<string>(
 				new[]
 				{
-					TaskType.ReadCard,
-					TaskType.Others
+					ScheduleTaskType.ReadCard,
+					ScheduleTaskType.Others
 				}
 			);
 

@@ -128,7 +128,7 @@ namespace PelnoDor.Models
                 OnImportFailed("Ошибка импорта.\n"+e.Message);
                 return;
             }
-            catch (TachoCardReaderException)
+            catch (EvvaZa.Services.TachoCardReaderException)
             {
                 CancelEnabled = false;
                 Completed = true;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using TorteVo;
 using TorteVo.PSSC;
+using PSSC = TorteVo.PSSC;
 
 namespace PelnoDor.Models
 {

@@ -10,7 +10,7 @@ namespace TorteVo.Client
     using TorteVo.PSSC;
     using PelnoDor.Repository;
     using EvvaZa.Services;
-    using EvvaZa.Services.EF;
+    using EvvaZa.Services.ASN;
     using Microsoft.Practices.Prism.Events;
 
     [Export]
@@ -326,7 +326,7 @@ namespace TorteVo.Client
                 return false;
 
             //EF_Specific_Conditions
-            if (!WriteCardFileAndSign(writer, SmartCardFiles.EF_Specific_Conditions))
+            if (!WriteCardFileAndSign(writer, SmartCardFiles.EF_Driver_Specific_Conditions))
                 return false;
 
             // Written only after every file is copied, so a cancelled or failed read leaves the

@@ -58,7 +58,7 @@ namespace TorteVo.PSSC
             }
             // The card is ejected on disconnect. State is cleared even when SCardDisconnect fails;
             // only the return value reports the failure.
-            SCardReturnCodes returnCode = (SCardReturnCodes)WinSCardDllImport.SCardDisconnect(cardPtr, (uint)SCardDisposition.Eject);
+            SCardReturnCodes returnCode = (SCardReturnCodes)WinSCardDllImport.SCardDisconnect(cardPtr, (uint)SCardDisconnectAction.Eject);
             this.activeProtocol = 0;
             Connected = false;
             return returnCode == SCardReturnCodes.Success;

@@ -1,3 +1,4 @@
+using EvvaZa.Services.ASN;
 using System.Xml.Serialization;
 
 namespace TorteVo.Atlas.EF

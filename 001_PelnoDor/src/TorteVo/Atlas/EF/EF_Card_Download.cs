@@ -1,3 +1,4 @@
+using EvvaZa.Services.ASN;
 using System;
 using System.Xml.Serialization;
 

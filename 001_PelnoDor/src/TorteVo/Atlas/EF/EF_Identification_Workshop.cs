@@ -1,3 +1,4 @@
+using EvvaZa.Services.ASN;
 namespace TorteVo.Atlas.EF
 {
     public sealed class EF_Identification_Workshop

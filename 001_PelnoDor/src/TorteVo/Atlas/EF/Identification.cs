@@ -1,7 +1,6 @@
 using System;
 using System.Text;
-using TorteVo.Atlas.Enums;
-using TorteVo.Atlas.Enums.Authentication;
+using EvvaZa.Services.ASN;
 using System.Xml.Serialization;
 
 namespace TorteVo.Atlas.EF

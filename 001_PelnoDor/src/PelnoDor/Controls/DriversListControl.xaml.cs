@@ -2,6 +2,9 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
+using System.ComponentModel.Composition;
+using PelnoDor.Infrastructure;
+using PelnoDor.Models;
 
 using static PelnoDor.Models.DriverListModel;
 
@@ -10,8 +13,25 @@ namespace PelnoDor.Controls
 	/// <summary>
 	/// Interaction logic for DriversListControl.xaml
 	/// </summary>
+	[ViewExport(RegionName = RegionNames.DriversRegion)]
 	public partial class DriversListControl : UserControl
 	{
+		/// <summary>
+		/// The drivers list this view shows; its column headers are the columns' header objects.
+		/// </summary>
+		[Import]
+		public DriverListModel Model
+		{
+			set
+			{
+				DataContext = value;
+				nameColumn.Header = value.NameHeader;
+				cardNumberColumn.Header = value.CardNumberHeader;
+				cardExpirationColumn.Header = value.CardExpirationHeader;
+				lastReadingColumn.Header = value.LastReadingHeader;
+			}
+		}
+
 		/// <summary>
 		/// Constructor
 		/// </summary>

@@ -13,8 +13,10 @@ namespace PelnoDor.Controls
 		/// </summary>
 		public LegendControl()
 		{
-			// The constructor only loads the XAML; this control has no code-behind logic.
 			InitializeComponent();
+			// Only a legend that can be selected shows its check box.
+			DataContextChanged += (sender, e) =>
+				selectedBox.Visibility = e.NewValue is PelnoDor.Models.NotSelectableLegendModel ? Visibility.Collapsed : Visibility.Visible;
 		}
 	}
 }

@@ -2,6 +2,9 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
+using System.ComponentModel.Composition;
+using PelnoDor.Infrastructure;
+using PelnoDor.Models;
 
 using static PelnoDor.Models.TasksListModel;
 
@@ -10,8 +13,34 @@ namespace PelnoDor.Controls
 	/// <summary>
 	/// Interaction logic for TasksListControl.xaml
 	/// </summary>
+	[ViewExport(RegionName = RegionNames.ScheduleRegion)]
 	public partial class TasksListControl : UserControl
 	{
+		/// <summary>
+		/// The task list this view shows; its column headers are the columns' header objects.
+		/// </summary>
+		[Import]
+		public TasksListModel Model
+		{
+			set
+			{
+				DataContext = value;
+				dateColumn.Header = value.DateHeader;
+				doneColumn.Header = value.DoneHeader;
+				typeColumn.Header = value.TypeHeader;
+				subjectColumn.Header = value.SubjectHeader;
+				descriptionColumn.Header = value.DescriptionHeader;
+			}
+		}
+
+		/// <summary>
+		/// A double-click on a row edits its task.
+		/// </summary>
+		private void RowDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			((TaskModel)((ListViewItem)sender).DataContext).EditTaskCommand.Execute(null);
+		}
+
 		/// <summary>
 		/// Constructor
 		/// </summary>

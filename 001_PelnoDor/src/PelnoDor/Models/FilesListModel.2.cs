@@ -77,7 +77,7 @@ namespace PelnoDor.Models
                 LoadFilesListAsync();
             });
 
-            TotalFilesLegend = new NotSelectableLegendModel();
+            TotalFilesLegend = new NotSelectableLegendModel { Description = "Всего файлов" };
             this.messageService.Published += Message_Published;
 
             finishDate = DateTime.Now;
@@ -180,6 +180,7 @@ namespace PelnoDor.Models
             DispatcherHelper.BeginInvoke(new Action(()=>
             {
                 FilesList = tmpFilesList;
+                TotalFilesLegend.Count = root.Children.Sum(d => d.Children.Count);
                 IsLoading = false;
                 if(reloadRequered)
                 {

@@ -31,7 +31,7 @@ namespace PelnoDor.Repository
             this.dataDir = dataDir;
             this.messageService = messageService;
             fileName = Path.Combine(dataDir, "Drivers.xml");
-            drivers = File.Exists(fileName) ? DataSerializer.DeserializeNew<List<DriverData>>(fileName) : new List<DriverData>();
+            drivers = File.Exists(fileName) ? new List<DriverData>(DataSerializer.DeserializeNew<DriverData[]>(fileName)) : new List<DriverData>();
         }
 
         public IEnumerable<DriverData> GetDrivers()
@@ -70,7 +70,7 @@ namespace PelnoDor.Repository
             try
             {
                 lock (drivers)
-                    DataSerializer.Serialize(drivers, fileName);
+                    DataSerializer.Serialize(drivers.ToArray(), fileName);
             }
             catch (IOException ex)
             {

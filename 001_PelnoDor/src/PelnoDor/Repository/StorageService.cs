@@ -31,7 +31,7 @@ namespace PelnoDor.Repository
             this.taskRepository = taskRepository;
             this.messageService = messageService;
             vehiclesFileName = Path.Combine(dataDir, "Vehicles.xml");
-            vehicles = File.Exists(vehiclesFileName) ? DataSerializer.DeserializeNew<List<VehicleData>>(vehiclesFileName) : new List<VehicleData>();
+            vehicles = File.Exists(vehiclesFileName) ? new List<VehicleData>(DataSerializer.DeserializeNew<VehicleData[]>(vehiclesFileName)) : new List<VehicleData>();
         }
 
         public IEnumerable<DriverData> GetDrivers()
@@ -79,7 +79,7 @@ namespace PelnoDor.Repository
                     vehicle.RegistrationNumber = overview.VehicleRegistrationIdentification.VehicleRegistrationNumber;
                     vehicle.ReadingDate = now;
                     vehicle.Files.Add(file);
-                    DataSerializer.Serialize(vehicles, vehiclesFileName);
+                    DataSerializer.Serialize(vehicles.ToArray(), vehiclesFileName);
                 }
             }
             messageService.Publish(new FilesUpdatedMessage());

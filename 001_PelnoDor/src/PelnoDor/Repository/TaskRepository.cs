@@ -29,7 +29,7 @@ namespace PelnoDor.Repository
         {
             this.messageService = messageService;
             fileName = Path.Combine(dataDir, "Tasks.xml");
-            tasks = File.Exists(fileName) ? DataSerializer.DeserializeNew<List<TaskData>>(fileName) : new List<TaskData>();
+            tasks = File.Exists(fileName) ? new List<TaskData>(DataSerializer.DeserializeNew<TaskData[]>(fileName)) : new List<TaskData>();
         }
 
         public IEnumerable<TaskData> GetTasks()
@@ -73,7 +73,7 @@ namespace PelnoDor.Repository
             try
             {
                 lock (tasks)
-                    DataSerializer.Serialize(tasks, fileName);
+                    DataSerializer.Serialize(tasks.ToArray(), fileName);
             }
             catch (IOException ex)
             {

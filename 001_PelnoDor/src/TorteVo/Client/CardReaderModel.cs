@@ -332,7 +332,7 @@ namespace TorteVo.Client
             // Written only after every file is copied, so a cancelled or failed read leaves the
             // card unchanged. The download file's copy of EF_Card_Download_Driver holds the value
             // from before this update.
-            var curDate = converter.FromTimeReal(ReadTimeStamp);
+            var curDate = converter.FromTimeReal(ReadTimeStamp.ToUniversalTime());
             Reader.UpdateFile(SmartCardFiles.EF_Card_Download_Driver, curDate, recordNumber: 0);
 
             return true;

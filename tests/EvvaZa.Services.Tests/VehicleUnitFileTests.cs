@@ -54,6 +54,10 @@ namespace EvvaZa.Services.Tests
             Bytes(s, 0x00);                                // VuPlaceDailyWorkPeriodData: no records
             Bytes(s, 0x00, 0x00);                          // VuSpecificConditionData: no records
             Bytes(s, new byte[128]);                       // Signature
+            Bytes(s, 0x76, 0x04, 0x00, 0x01);              // one detailed speed block
+            Time(s, new DateTime(2026, 3, 2, 8, 0, 0, DateTimeKind.Utc));
+            Bytes(s, Enumerable.Range(0, 60).Select(i => (byte)Math.Min(i * 3, 88)).ToArray());
+            Bytes(s, new byte[128]);                       // Signature
             return s.ToArray();
         }
 
@@ -72,6 +76,12 @@ namespace EvvaZa.Services.Tests
             var change = day.VuActivityDailyData.records[1];
             Assert.Equal(3, change.Activity);
             Assert.Equal(TimeSpan.FromHours(8), change.TimeOfChange);
+
+            var speeds = Assert.Single(vu.TREP04Partition.VuDetailedSpeedData.records);
+            Assert.Equal(new DateTime(2026, 3, 2, 8, 0, 0), speeds.speedBlockBeginDate);
+            Assert.Equal(60, speeds.speedsPerSecond.Length);
+            Assert.Equal(new byte[] { 0, 3, 6 }, speeds.speedsPerSecond.Take(3));
+            Assert.Equal(88, speeds.speedsPerSecond[59]);
         }
 
         [Fact]

@@ -12,8 +12,8 @@ namespace EvvaZa.Services.EF
         {
             get; set;
         }
-        [XmlAttribute] 
-        public string speedsPerSecond
+        [XmlAttribute(DataType = "hexBinary")] 
+        public byte[] speedsPerSecond
         {
             get; set;
         }
@@ -36,8 +36,7 @@ namespace EvvaZa.Services.EF
         public override bool OnRead(PartitionItemReadingContext context)
         {
             speedBlockBeginDate = context.ReadTimeReal();
-            // The speeds are kept as a string, not as numbers.
-            speedsPerSecond = context.ReadString(60);
+            speedsPerSecond = context.ReadBytes(60);
 
             return true;
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 
@@ -19,6 +20,15 @@ namespace PelnoDor.Repository
                 XmlSerializer xmlSerializer = xmlFactory.CreateSerializer(typeof(T));
                 return (T) xmlSerializer.Deserialize(fileStream);
             }
+        }
+
+        /// <summary>
+        /// The list kept in the file as an array (Mono's serializer factory gives no serializer for
+        /// a generic list), or an empty list when there is no file yet.
+        /// </summary>
+        public static List<T> DeserializeList<T>(string fileName)
+        {
+            return File.Exists(fileName) ? new List<T>(DeserializeNew<T[]>(fileName)) : new List<T>();
         }
 
         public static void Serialize<T>(T data, string fileName)

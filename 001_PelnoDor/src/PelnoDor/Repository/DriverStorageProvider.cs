@@ -31,7 +31,7 @@ namespace PelnoDor.Repository
             this.dataDir = dataDir;
             this.messageService = messageService;
             fileName = Path.Combine(dataDir, "Drivers.xml");
-            drivers = File.Exists(fileName) ? new List<DriverData>(DataSerializer.DeserializeNew<DriverData[]>(fileName)) : new List<DriverData>();
+            drivers = DataSerializer.DeserializeList<DriverData>(fileName);
         }
 
         public IEnumerable<DriverData> GetDrivers()

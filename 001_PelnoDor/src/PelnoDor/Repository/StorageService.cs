@@ -31,7 +31,7 @@ namespace PelnoDor.Repository
             this.taskRepository = taskRepository;
             this.messageService = messageService;
             vehiclesFileName = Path.Combine(dataDir, "Vehicles.xml");
-            vehicles = File.Exists(vehiclesFileName) ? new List<VehicleData>(DataSerializer.DeserializeNew<VehicleData[]>(vehiclesFileName)) : new List<VehicleData>();
+            vehicles = DataSerializer.DeserializeList<VehicleData>(vehiclesFileName);
         }
 
         public IEnumerable<DriverData> GetDrivers()

@@ -29,7 +29,7 @@ namespace PelnoDor.Repository
         {
             this.messageService = messageService;
             fileName = Path.Combine(dataDir, "Tasks.xml");
-            tasks = File.Exists(fileName) ? new List<TaskData>(DataSerializer.DeserializeNew<TaskData[]>(fileName)) : new List<TaskData>();
+            tasks = DataSerializer.DeserializeList<TaskData>(fileName);
         }
 
         public IEnumerable<TaskData> GetTasks()

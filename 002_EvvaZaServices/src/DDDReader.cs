@@ -109,9 +109,9 @@ namespace EvvaZa.Services
                 if (!object.ReferenceEquals(efReadHandler, null))
                     efReadHandler();
 
-                // Needs more than the 5 header bytes: 2 for the id, 1 for the header flag and 2
-                // for the length.
-                if (inputStream.Position + headerSize >= inputStream.Length)
+                // Needs the 5 header bytes: 2 for the id, 1 for the header flag and 2 for the
+                // length.
+                if (inputStream.Position + headerSize > inputStream.Length)
                     throw new InvalidOperationException(string.Format("Размер раздела меньше размера заголовка. Позиция в файле: {0} [{1} bytes].", inputStream.Position, inputStream.Length));
                 TachoCardFiles efNumber = (TachoCardFiles)inputStream.ReadBEUshort();
 

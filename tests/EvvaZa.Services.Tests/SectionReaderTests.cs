@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Xml;
 using EvvaZa.Services;
 using EvvaZa.Services.EF;
 using EvvaZa.Services.Utility;
@@ -71,6 +73,16 @@ namespace EvvaZa.Services.Tests
                 var company = XmlSerializerEx.DeserializeNew<DFTachograph>(fileName);
                 Assert.Equal("RUD0000000123400", company.EFList.OfType<EF_Company_Activity_Data>().Single().CompanyActivityRecords[0].CardNumber);
                 Assert.Equal(2, company.WarningList.Count);
+
+                // By its runtime type, into a document that another writer is writing.
+                var xml = new StringBuilder();
+                using (var writer = XmlWriter.Create(xml))
+                {
+                    writer.WriteStartElement("Files");
+                    XmlSerializerEx.Serialize((object)sections, writer);
+                    writer.WriteEndElement();
+                }
+                Assert.Contains("RUD0000000123400", xml.ToString());
             }
             finally
             {

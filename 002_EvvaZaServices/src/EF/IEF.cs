@@ -39,7 +39,7 @@ namespace EvvaZa.Services.EF
 
         public override bool Read(ReadingContext context)
         {
-            var sfi = SmartCardFiles.EF_Events_Data;
+            var sfi = SmartCardFiles.EF_Calibration;
             // The section must be exactly 3 header bytes plus whole 105-byte records. For example,
             // 213 bytes gives (213 - 3) / 105 = 2 records, while 214 bytes is rejected before
             // anything is read.

@@ -16,7 +16,7 @@ namespace EvvaZa.Services.Utility
         /// </summary>
         public static T DeserializeNew<T>(string fileName)
         {
-            using (var reader = File.Open(fileName, FileMode.Open))
+            using (var reader = File.OpenRead(fileName))
             {
                 var serializer = xmlFactory.CreateSerializer(typeof(T));
                 var item = (T)serializer.Deserialize(reader);
@@ -79,6 +79,10 @@ namespace EvvaZa.Services.Utility
                 ConformanceLevel = ConformanceLevel.Fragment
             }))
             {
+                // As above: with a comment written first, the serializer starts no document, which a
+                // fragment writer refuses.
+                w.WriteComment("");
+
                 var serializer = xmlFactory.CreateSerializer(data.GetType());
                 serializer.Serialize(w, data);
 

@@ -14,8 +14,8 @@ namespace PelnoDor.Repository
 
         public static T DeserializeNew<T>(string fileName)
         {
-            // FileMode.Open throws if the file does not exist.
-            using (FileStream fileStream = File.Open(fileName, FileMode.Open))
+            // Opened for reading only; throws if the file does not exist.
+            using (FileStream fileStream = File.OpenRead(fileName))
             {
                 XmlSerializer xmlSerializer = xmlFactory.CreateSerializer(typeof(T));
                 return (T) xmlSerializer.Deserialize(fileStream);

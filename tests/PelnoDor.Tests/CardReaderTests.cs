@@ -169,6 +169,13 @@ namespace PelnoDor.Tests
 
             Assert.Equal("Чтение карты отмено.", model.ProgressMessage);
             Assert.Empty(storage.Added);
+
+            // The same model reads the card again to the end.
+            Assert.Null(Read(model));
+            Assert.Equal("Чтение карты завершено.", model.ProgressMessage);
+            var added = Assert.Single(storage.Added);
+            Assert.Equal("RUD0000000123400", added.Item2.CardPartition.Identification.CardNumber);
+            File.Delete(added.Item1);
         }
     }
 }

@@ -12,7 +12,10 @@ namespace PelnoDor.Tests
         static string Import(RecordingStorage storage, byte[] content, out ImportDDDFileModel model)
         {
             var fileName = Path.GetTempFileName();
-            File.WriteAllBytes(fileName, content);
+            if (content != null)
+                File.WriteAllBytes(fileName, content);
+            else
+                File.Delete(fileName);
             string failure = null;
             var done = new ManualResetEventSlim();
             model = new ImportDDDFileModel(storage, DateTime.Now, fileName);
@@ -45,6 +48,10 @@ namespace PelnoDor.Tests
             var failure = Import(storage, System.Text.Encoding.ASCII.GetBytes("not a tachograph download file"), out model);
 
             Assert.StartsWith("Ошибка импорта.", failure);
+            Assert.Empty(storage.Added);
+
+            // A file that cannot be opened.
+            Assert.StartsWith("Ошибка импорта.", Import(storage, null, out model));
             Assert.Empty(storage.Added);
         }
     }

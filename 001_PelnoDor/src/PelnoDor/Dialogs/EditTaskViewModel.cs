@@ -74,8 +74,8 @@ namespace PelnoDor.Dialogs
 		/// </summary>
 		private void Update()
 		{
-			// The stored task is replaced by a new TaskData carrying the same Id. CanDelete is
-			// forced to true here, as in Add.
+			// The stored task is replaced by a new TaskData carrying the same Id and the
+			// CanDelete flag it was loaded with.
 			this.taskRepository.UpdateTask(
 				new TaskData
 				{
@@ -86,7 +86,7 @@ namespace PelnoDor.Dialogs
 					Description = Description,
 					Done = Done,
 					AutoTask = AutoTask,
-					CanDelete = true
+					CanDelete = CanDelete
 				}
 			);
 			this.taskRepository.Save();
@@ -283,7 +283,7 @@ namespace PelnoDor.Dialogs
 					// false and no delete command.
 					SubmitCommand = new DelegateCommand(Update);
 					DeleteCommand = new DelegateCommand(Delete);
-					CanDelete = true;
+					CanDelete = taskData.CanDelete;
 					return;
 				}
 			}
@@ -314,12 +314,12 @@ namespace PelnoDor.Dialogs
 		/// </summary>
 		private void UpdateCanSubmit()
 		{
-			// Submit needs a non-default date, a non-empty subject and a non-empty type. Done and
+			// Submit needs a non-default date, a non-blank subject and a non-blank type. Done and
 			// Description never affect it.
 			CanSubmit =
 				Date != default(DateTime) &&
-				!String.IsNullOrEmpty(Subject) &&
-				!String.IsNullOrEmpty(Type);
+				!String.IsNullOrWhiteSpace(Subject) &&
+				!String.IsNullOrWhiteSpace(Type);
 		}
 
 		/// <summary>

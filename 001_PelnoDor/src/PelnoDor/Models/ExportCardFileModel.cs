@@ -107,10 +107,13 @@ namespace PelnoDor.Models
             }
             catch (Exception ex)
             {
+                CancelEnabled = false;
+                Completed = true;
+                OnExportFailed("Ошибка экспорта файлов.\n" + ex.Message);
                 ExceptionHandling.Handler(ex);
+                return;
             }
-            // Reached on normal end, cancel or a non-InvalidOperation fault, so progress always
-            // shows full here.
+            // Reached on normal end or cancel, so progress always shows full here.
             CurrentProgress = UIConstans.MaxProgress;
             ProgressMessage = Canceled ? "Экспорт отменен." : "Экспорт выполнен успешно.";
             CancelEnabled = false;

@@ -139,7 +139,11 @@ namespace PelnoDor.Models
             }
             catch (Exception e)
             {
+                CancelEnabled = false;
+                Completed = true;
+                OnImportFailed("Ошибка импорта.\n" + e.Message);
                 ExceptionHandling.Handler(e);
+                return;
             }
             CurrentProgress = UIConstans.MaxProgress;
             // If Canceled is set after parsing has finished, the result still reads as cancelled.

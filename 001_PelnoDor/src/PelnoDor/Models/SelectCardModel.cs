@@ -160,7 +160,7 @@ namespace PelnoDor.Models
 			{
 				pin = value;
 				// Any PIN change discards the message left by the previous check.
-				status = string.Empty;
+				status = null;
 			}
 		}
 
@@ -327,19 +327,20 @@ namespace PelnoDor.Models
 					{
 						break;
 					}
+					// Останавливаем ожидание состояния ридеров
+					// - это позволяет обработать новые ридеры.
+					runReaderStatusesWatching = false;
+					context.SCardCancel();
+					// The status task writes into readerStates, so it must finish before the
+					// array is replaced. It is waited for outside the lock, which it may be
+					// waiting to take.
+					readerStatusesWatchTask.Wait();
 					lock (lockObject)
 					{
 						if (false == runReaderAppearanceWatching)
 						{
 							break;
 						}
-						// Останавливаем ожидание состояния ридеров
-						// - это позволяет обработать новые ридеры.
-						runReaderStatusesWatching = false;
-						context.SCardCancel();
-						// The status task writes into readerStates, so it must finish before the
-						// array is replaced.
-						readerStatusesWatchTask.Wait();
 
 						readerStates = context
 							.GetReaders()
@@ -349,9 +350,10 @@ namespace PelnoDor.Models
 						var newReaderList = new ReaderList(readerStates);
 						// Все карточные НЕ содерживаемые в новом контекст добавляем
 						// в данный список.
-						newReaderList.AddRange(oldReaderLists
+						oldReaderLists
 							.Where(or => false == newReaderList.Any(r => or.Name == r.Name))
-							.ToList());
+							.ToList()
+							.ForEach(newReaderList.AddRemoved);
 						readers = newReaderList;
 
 						PickUpSelectedReader();

@@ -155,7 +155,7 @@ namespace PelnoDor.Models
         private void GetTasksCompleted(System.Threading.Tasks.Task<IEnumerable<TaskData>> task)
         {
             // A faulted task must not reach Result, which would throw again inside the
-            // continuation. IsLoading stays true on this path.
+            // continuation. HandleAsyncFault clears IsLoading.
             if (task.Status == TaskStatus.Faulted)
             {
                 HandleAsyncFault(task);
@@ -190,6 +190,7 @@ namespace PelnoDor.Models
         {
             DispatcherHelper.BeginInvoke(() =>
             {
+                IsLoading = false;
                 // Task.Exception is an AggregateException wrapping the real error. It is handed
                 // over whole.
                 TorteVo.ExceptionHandling.Handler((Exception)(task.Exception));

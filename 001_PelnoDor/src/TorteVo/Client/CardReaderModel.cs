@@ -110,6 +110,9 @@ namespace TorteVo.Client
         {
             // Пока только одна задача записи
             writeCt = new CancellationTokenSource();
+            // A model may read again after a cancelled read: the flag and the file count start anew.
+            Canceled = false;
+            curFileIndex = 0;
 
             // If the token is cancelled before the task starts, DoWriteCard never runs; the
             // continuation runs either way and sets Completed.

@@ -66,10 +66,9 @@ namespace TorteVo.PSSC
 
         public virtual ApduResponse Transmit(ApduRequest request, int recvLength)
         {
-            byte[] recvBuffer = new byte[257];
-            // Two extra bytes hold the SW1/SW2 status word. With the 257-byte buffer, recvLength
-            // must stay at most 255.
+            // Two extra bytes hold the SW1/SW2 status word.
             int recvBufferSize = recvLength + 2;
+            byte[] recvBuffer = new byte[recvBufferSize];
             return Transmit(request, recvBuffer, recvBufferSize);
         }
 

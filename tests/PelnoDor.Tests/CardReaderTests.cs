@@ -10,7 +10,7 @@ using EvvaZa.Services.Tests;
 using PelnoDor.Models;
 using TorteVo;
 using TorteVo.Client;
-using TorteVo.PSSC;
+using TorteVo.PCSC;
 using Xunit;
 
 namespace PelnoDor.Tests

@@ -10,7 +10,7 @@ using Microsoft.Practices.Prism.Regions;
 using PelnoDor.Dialogs;
 using PelnoDor.Infrastructure;
 using PelnoDor.Models;
-using TorteVo.PSSC;
+using TorteVo.PCSC;
 
 namespace PelnoDor
 {

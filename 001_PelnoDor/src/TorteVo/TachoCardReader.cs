@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.IO;
-using TorteVo.PSSC;
+using TorteVo.PCSC;
 
 namespace TorteVo
 {

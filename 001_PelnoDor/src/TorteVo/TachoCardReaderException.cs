@@ -3,7 +3,7 @@ namespace TorteVo
     /// <summary>
     /// The exception that occured in work with tacho card.
     /// </summary>
-    public class TachoCardReaderException : PSSC.CardReaderException 
+    public class TachoCardReaderException : PCSC.CardReaderException 
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="TachoCardReaderException"/> class with a specified error message.
@@ -17,8 +17,8 @@ namespace TorteVo
         /// Initializes a new instance of the <see cref="TachoCardReaderException"/> class with a specified error message.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>
-        /// <param name="response"><see cref="PSSC.ApduResponse"/> from card.</param>
-        public TachoCardReaderException(string message, PSSC.ApduResponse response) : base(message) 
+        /// <param name="response"><see cref="PCSC.ApduResponse"/> from card.</param>
+        public TachoCardReaderException(string message, PCSC.ApduResponse response) : base(message) 
         {
             // The message-only constructor chains here with null, so ApduResponse is null when no
             // card response was available. RetCode is never set by this class and keeps its
@@ -27,8 +27,8 @@ namespace TorteVo
         }
 
         /// <summary>
-        /// <see cref="PSSC.ApduResponse"/> from card.
+        /// <see cref="PCSC.ApduResponse"/> from card.
         /// </summary>
-        public PSSC.ApduResponse ApduResponse { get; set; }
+        public PCSC.ApduResponse ApduResponse { get; set; }
     }
 }

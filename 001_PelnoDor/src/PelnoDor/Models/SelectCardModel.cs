@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TorteVo;
-using TorteVo.PSSC;
-using PSSC = TorteVo.PSSC;
+using TorteVo.PCSC;
+using PCSC = TorteVo.PCSC;
 
 namespace PelnoDor.Models
 {
 	public class SelectCardModel
 	{
 		// Текущее состояния контекста ридеров.
-		private PSSC.SCardContext context;
+		private PCSC.SCardContext context;
 
 		// Ридер
 		private TachoCardReader reader;
@@ -41,7 +41,7 @@ namespace PelnoDor.Models
 		private Task readerStatusesWatchTask;
 
 		// Состояние ридеров
-		private PSSC.SCARD_READERSTATE[] readerStates;
+		private PCSC.SCARD_READERSTATE[] readerStates;
 
 		// Объект синхронизации доступа к разделяемой области данных
 		private readonly object lockObject = new object();
@@ -57,7 +57,7 @@ namespace PelnoDor.Models
 			this.context = this.reader.Context;
 			this.readerStates = context
 				.GetReaders()
-				.Select(r => new PSSC.SCARD_READERSTATE() { m_szReader = r, m_dwCurrentState = 0 })
+				.Select(r => new PCSC.SCARD_READERSTATE() { m_szReader = r, m_dwCurrentState = 0 })
 				.ToArray();
 			// A zero timeout only fills in the current event states, so ReaderList starts with
 			// real card presence.
@@ -344,7 +344,7 @@ namespace PelnoDor.Models
 
 						readerStates = context
 							.GetReaders()
-							.Select(r => new PSSC.SCARD_READERSTATE() { m_szReader = r, m_dwCurrentState = 0 })
+							.Select(r => new PCSC.SCARD_READERSTATE() { m_szReader = r, m_dwCurrentState = 0 })
 							.ToArray();
 						context.SCardGetStatusChange(0, readerStates);
 						var newReaderList = new ReaderList(readerStates);
@@ -463,7 +463,7 @@ namespace PelnoDor.Models
 			}
 
 			// Обновить состояние ридера ...
-			private void UpdateReader(Reader readerStateInfo, PSSC.SCARD_READERSTATE readerState)
+			private void UpdateReader(Reader readerStateInfo, PCSC.SCARD_READERSTATE readerState)
 			{
 				// Only the PRESENT bit is used; other state bits are ignored.
 				var sate = (SCARD_CARD_STATE)readerState.m_dwEventState;

@@ -7,7 +7,7 @@ namespace TorteVo.Client
     using System.Threading.Tasks;
     using TorteVo.Atlas;
     using TorteVo.Atlas.EF;
-    using TorteVo.PSSC;
+    using TorteVo.PCSC;
     using PelnoDor.Repository;
     using EvvaZa.Services;
     using EvvaZa.Services.ASN;

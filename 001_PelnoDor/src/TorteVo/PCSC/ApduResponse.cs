@@ -1,6 +1,6 @@
 using System;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// A response APDU: the data followed by the status word SW1 SW2.

@@ -1,4 +1,4 @@
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// The values must stay 0, 1 and 2 to match the PC/SC context scopes.

@@ -1,6 +1,6 @@
-using PelnoDor.Infrastructure.PSSC;
+using PelnoDor.Infrastructure.PCSC;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// Return codes of the PC/SC functions; the description is the message shown to the user.

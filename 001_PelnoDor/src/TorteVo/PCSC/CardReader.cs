@@ -1,6 +1,6 @@
 using System;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     public class CardReader : IDisposable
     {

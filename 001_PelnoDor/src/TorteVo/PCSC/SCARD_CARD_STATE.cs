@@ -1,4 +1,4 @@
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// Each value is a single bit, and a reader can report several at once, e.g. 0x0120 =

@@ -1,4 +1,4 @@
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// The values are native PC/SC disposition codes, so keep the numbers unchanged.

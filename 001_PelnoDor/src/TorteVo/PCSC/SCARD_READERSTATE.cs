@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     public struct SCARD_READERSTATE
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// The exception that is thrown when a smart card reader error has occurred.

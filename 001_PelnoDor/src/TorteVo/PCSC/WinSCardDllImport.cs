@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
-using PelnoDor.Infrastructure.PSSC;
+using PelnoDor.Infrastructure.PCSC;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// The Windows PC/SC API (winscard.dll, ANSI entry points) and the mapping of its return codes

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace PelnoDor.Infrastructure.PSSC
+namespace PelnoDor.Infrastructure.PCSC
 {
 	/// <summary>
 	/// Represent return code description

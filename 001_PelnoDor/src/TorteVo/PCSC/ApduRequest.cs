@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// A command APDU: CLA INS P1 P2, then Lc and the data when there is data, then Le when a

@@ -1,4 +1,4 @@
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// Field order and uint widths mirror the native PC/SC struct, so do not reorder them.

@@ -1,4 +1,4 @@
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     public enum SCardProtocol
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace TorteVo.PSSC
+namespace TorteVo.PCSC
 {
     /// <summary>
     /// Represents the Microsoft Windows PC/SC resource manager context. 

@@ -38,7 +38,7 @@ namespace EvvaZa.Services
                 throw new InvalidOperationException(string.Format("Тип загружаемых файлов должен быть {0}. Выбранный файл имеет тип {1}. ", EquipmentType.DriverCard, technology));
             // Rewinds over the 5-byte header and the 1-byte type just read, so CreateAndReadItem
             // sees that header again.
-            inputStream.Position -= (5 + 1);
+            inputStream.Position -= (headerSize + 1);
 
             context.Partition.Application_Identification = CreateAndReadItem<EF_Application_Identification_Driver_new>(context);
             context.Partition.Card_Certificate_GOST = CreateAndReadItem<EF_Card_Certificate_GOST>(context);

@@ -19,7 +19,7 @@ namespace EvvaZa.Services.EF
 
             Temporary_Cert = new byte[sfi.Size];
 
-            context.Stream.Read(Temporary_Cert, 0, (int)sfi.Size);
+            context.Stream.Read(Temporary_Cert, 0, sfi.Size);
 
             return true;
         }

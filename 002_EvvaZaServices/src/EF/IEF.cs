@@ -43,7 +43,7 @@ namespace EvvaZa.Services.EF
             // The section must be exactly 3 header bytes plus whole 105-byte records. For example,
             // 213 bytes gives (213 - 3) / 105 = 2 records, while 214 bytes is rejected before
             // anything is read.
-            if (((context.DataSize - 3) % 105) != 0)
+            if (((context.DataSize - HeaderSize) % RecordSize) != 0)
             {
                 context.WarningList.Add(string.Format("Не верный размер раздела. Размер раздела должен быть кратный {4}. Раздел: {0:X} [{1} bytes]. Позиция в файле: {2} [{3} bytes].", sfi.Id, sfi.Size, context.Stream.Position, context.Stream.Length, RecordSize));
                 return false;
@@ -56,7 +56,7 @@ namespace EvvaZa.Services.EF
 
             // This division is exact because of the size check above. A section of just 3 bytes
             // gives 0 records and an empty list.
-            var numberOfRecords = (context.DataSize - 3) / 105;
+            var numberOfRecords = (context.DataSize - HeaderSize) / RecordSize;
 
             for (var i = 0; i < numberOfRecords; i++)
             {
@@ -282,7 +282,7 @@ namespace EvvaZa.Services.EF
             // long, even if Stream.Read returns fewer bytes.
             CACertificateGost = new byte[sfi.Size];
                 
-            context.Stream.Read(CACertificateGost, 0, (int) sfi.Size);
+            context.Stream.Read(CACertificateGost, 0, sfi.Size);
 
             return true;
         }
@@ -736,7 +736,7 @@ namespace EvvaZa.Services.EF
             // The length comes from the SmartCardFiles entry, not from ItemFileInfo.Size, so the
             // two must stay equal for the section to be consumed exactly.
             CardCertificateGost = new byte[SmartCardFiles.EF_Card_CertificateGOST.Size];
-            context.Stream.Read(CardCertificateGost, 0, (int)SmartCardFiles.EF_Card_CertificateGOST.Size);
+            context.Stream.Read(CardCertificateGost, 0, SmartCardFiles.EF_Card_CertificateGOST.Size);
             return true;
         }
     }
@@ -762,7 +762,7 @@ namespace EvvaZa.Services.EF
             // As with the card certificate, the buffer size is taken from SmartCardFiles, not from
             // ItemFileInfo.
             CACertificateGost = new byte[SmartCardFiles.EF_CA_CertificateGOST.Size];
-            context.Stream.Read(CACertificateGost, 0, (int)SmartCardFiles.EF_CA_CertificateGOST.Size);
+            context.Stream.Read(CACertificateGost, 0, SmartCardFiles.EF_CA_CertificateGOST.Size);
             return true;
         }
     }
@@ -808,7 +808,7 @@ namespace EvvaZa.Services.EF
 
             Cert_Request = new byte[sfi.Size];
 
-            context.Stream.Read(Cert_Request, 0, (int)sfi.Size);
+            context.Stream.Read(Cert_Request, 0, sfi.Size);
 
             return true;
         }

@@ -88,9 +88,9 @@ namespace EvvaZa.Services.EF
         /// </summary>
         /// <param name="p">String length</param>
         /// <returns>Result string</returns>
-        internal string ReadString(int p)
+        internal string ReadString(int length)
         {
-           return Converter.GetString(Stream, p);
+           return Converter.GetString(Stream, length);
         }
         /// <summary>
         /// Read signed short value

@@ -30,8 +30,8 @@ namespace EvvaZa.Services.EF
         /// </summary>
         public override bool OnRead(PartitionItemReadingContext context)
         {
-           byte[] arr = new byte[(int)fileInfo.Size];
-           context.Stream.Read(arr,0, (int)fileInfo.Size);
+           byte[] arr = new byte[fileInfo.Size];
+           context.Stream.Read(arr,0, fileInfo.Size);
            SignatureData = arr; 
            return true;
         }

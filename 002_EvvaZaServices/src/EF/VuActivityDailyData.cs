@@ -72,7 +72,7 @@ namespace EvvaZa.Services.EF
                 data[activityBitMask1] = false;
                 data[activityBitMask2] = false;
 
-                record.TimeOfChange = TimeSpan.FromMinutes((double)data.Data);
+                record.TimeOfChange = TimeSpan.FromMinutes(data.Data);
                 this.records.Add(record);
             }
                 

@@ -117,7 +117,7 @@ namespace PelnoDor.Models
         /// </summary>
         private void SetColor()
         {
-            Color c = new Color();
+            Color c;
             if (Done)
             {
                 this.ColorDenotation = configService.DoneTaskColor;

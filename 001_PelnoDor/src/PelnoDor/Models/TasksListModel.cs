@@ -193,7 +193,7 @@ namespace PelnoDor.Models
                 IsLoading = false;
                 // Task.Exception is an AggregateException wrapping the real error. It is handed
                 // over whole.
-                TorteVo.ExceptionHandling.Handler((Exception)(task.Exception));
+                TorteVo.ExceptionHandling.Handler(task.Exception);
             });
         }
 

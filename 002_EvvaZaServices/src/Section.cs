@@ -13,10 +13,10 @@ namespace EvvaZa.Services
     {
         public DDDFileReadingException(string message, long filePosition) : base(message)
         {
-            FilePostion = filePosition;
+            FilePosition = filePosition;
         }
 
-        public long FilePostion { get; set; }
+        public long FilePosition { get; set; }
     }
 
     

@@ -55,7 +55,7 @@ namespace PelnoDor.Tests
         {
             string failure = null;
             var done = new ManualResetEventSlim();
-            model.ReadCompteted += done.Set;
+            model.ReadCompleted += done.Set;
             model.ReadFailed += message => { failure = message; done.Set(); };
             if (onProgress != null)
                 model.ProgressChanged += onProgress;

@@ -19,7 +19,7 @@ namespace PelnoDor.Tests
             string failure = null;
             var done = new ManualResetEventSlim();
             model = new ImportDDDFileModel(storage, DateTime.Now, fileName);
-            model.ImportCompteted += done.Set;
+            model.ImportCompleted += done.Set;
             model.ImportFailed += message => { failure = message; done.Set(); };
             model.ImportAsync();
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));

@@ -50,7 +50,7 @@ namespace PelnoDor
 			{
 				Action update = () => dialog.Update(model.CurrentProgress, model.ProgressMessage, model.CancelEnabled);
 				model.ProgressChanged += update;
-				model.ImportCompteted += update;
+				model.ImportCompleted += update;
 				model.ImportFailed += message => dialog.Update(model.CurrentProgress, message, false);
 				dialog.CancelAction = model.CancelAsync;
 				model.ImportAsync();
@@ -78,8 +78,8 @@ namespace PelnoDor
 				{
 					Action update = () => dialog.Update(model.CurrentProgress, model.ProgressMessage, model.CancelEnabled);
 					model.ProgressChanged += update;
-					model.ExportCompteted += update;
-					model.ImportFailed += message => dialog.Update(model.CurrentProgress, message, false);
+					model.ExportCompleted += update;
+					model.ExportFailed += message => dialog.Update(model.CurrentProgress, message, false);
 					dialog.CancelAction = model.CancelAsync;
 					model.ExportAsync();
 				}));

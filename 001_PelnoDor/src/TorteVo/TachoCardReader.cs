@@ -34,7 +34,7 @@ namespace TorteVo
         /// <summary>
         /// VERIFY: checks the card holder's PIN.
         /// </summary>
-        public void Virify(string pin)
+        public void Verify(string pin)
         {
             var pinBytes = System.Text.Encoding.ASCII.GetBytes(pin);
             var response = Transmit(new ApduRequest(0x00, 0x20, 0x00, 0x00, pinBytes), 0);

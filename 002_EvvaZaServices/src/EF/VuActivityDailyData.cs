@@ -10,7 +10,7 @@ namespace EvvaZa.Services.EF
     {
         static int slotBitMask = 0x8000; //0b1000000000000000;
         static int statusBitMask = 0x4000; //0b0100000000000000;
-        static int dirvingStatusBitMask = 0x2000; //0b0010000000000000;
+        static int drivingStatusBitMask = 0x2000; //0b0010000000000000;
         static int activityBitMask1 = 0x1000; //0b0001000000000000;
         static int activityBitMask2 = 0x800; //0b0000100000000000;
         
@@ -52,7 +52,7 @@ namespace EvvaZa.Services.EF
                 BitVector32 data = new BitVector32(time);
                ActivityChangeInfo record = new ActivityChangeInfo(){ Slot= data[slotBitMask] ? 1 : 0, 
                    DrivingStatus = data[statusBitMask] ? 1 : 0, 
-                   CardStatus = data[dirvingStatusBitMask] ? 1 : 0 };
+                   CardStatus = data[drivingStatusBitMask] ? 1 : 0 };
                 
                 // The two activity bits form a value 0-3, with bit 12 as the high bit. For
                 // example, bit 12 set and bit 11 clear gives 2.
@@ -68,7 +68,7 @@ namespace EvvaZa.Services.EF
                 // becomes 0x78 = 120 minutes, or 02:00.
                 data[slotBitMask] = false;
                 data[statusBitMask] = false;
-                data[dirvingStatusBitMask] = false;
+                data[drivingStatusBitMask] = false;
                 data[activityBitMask1] = false;
                 data[activityBitMask2] = false;
 

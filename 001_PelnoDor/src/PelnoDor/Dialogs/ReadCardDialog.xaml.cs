@@ -95,7 +95,7 @@ namespace PelnoDor.Dialogs
 			});
 			cardReaderModel.ProgressChanged += update;
 			cardReaderModel.Changed += update;
-			cardReaderModel.ReadCompteted += update;
+			cardReaderModel.ReadCompleted += update;
 			cardReaderModel.ReadFailed += message => DispatcherHelper.BeginInvoke(() =>
 			{
 				status.Text = message;

@@ -14,8 +14,8 @@ namespace PelnoDor.Models
         private Task task;
 
         public event Action ProgressChanged;
-        public event Action ExportCompteted;
-        public event Action<string> ImportFailed;
+        public event Action ExportCompleted;
+        public event Action<string> ExportFailed;
 
         public string ExportPath { get; set; }
 
@@ -47,16 +47,16 @@ namespace PelnoDor.Models
             handler();
         }
 
-        protected virtual void OnExportCompteted()
+        protected virtual void OnExportCompleted()
         {
-            var handler = ExportCompteted;
+            var handler = ExportCompleted;
             if (ReferenceEquals(handler, null)) return;
             handler();
         }
 
         protected virtual void OnExportFailed(string message)
         {
-            var handler = ImportFailed;
+            var handler = ExportFailed;
             if (ReferenceEquals(handler, null)) return;
             handler(message);
         }
@@ -118,7 +118,7 @@ namespace PelnoDor.Models
             ProgressMessage = Canceled ? "Экспорт отменен." : "Экспорт выполнен успешно.";
             CancelEnabled = false;
             Completed = true;
-            OnExportCompteted();
+            OnExportCompleted();
         }
         internal void CancelAsync()
         {

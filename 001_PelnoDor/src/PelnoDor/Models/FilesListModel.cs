@@ -31,7 +31,7 @@ namespace PelnoDor.Models
         private ObservableCollection<FilesListRootModel> filesList;
         private bool isLoading;
         private string searchRequest;
-        private bool reloadRequered;
+        private bool reloadRequired;
         private IMessageService messageService;
         private DateTime startDate;
         private DateTime finishDate;
@@ -110,10 +110,10 @@ namespace PelnoDor.Models
         {
             if (IsLoading)
             {
-                reloadRequered = true;
+                reloadRequired = true;
                 return;
             }
-            reloadRequered = false;
+            reloadRequired = false;
             IsLoading = true;
             // Runs on a thread-pool thread. Results reach the UI only through the dispatcher call
             // at the end.
@@ -160,13 +160,13 @@ namespace PelnoDor.Models
                     Parent = root
                 };
                 
-                var childrens = files.OrderBy(f => f.ReadingDate).Select(f => new FileModel
+                var children = files.OrderBy(f => f.ReadingDate).Select(f => new FileModel
                 {
                     Name = string.Format("{0} [{1}]", Path.GetFileName(f.DDDFileName), f.ReadingDate),
                     FileData = f,
                     Parent = driver
                 });
-                driver.Children = new ObservableCollection<FileModel>(childrens);
+                driver.Children = new ObservableCollection<FileModel>(children);
                 root.Children.Add(driver);
             }
             // Everything starts ticked. Setting the root cascades to every driver and, through
@@ -182,7 +182,7 @@ namespace PelnoDor.Models
                 FilesList = tmpFilesList;
                 TotalFilesLegend.Count = root.Children.Sum(d => d.Children.Count);
                 IsLoading = false;
-                if(reloadRequered)
+                if(reloadRequired)
                 {
                     LoadFilesListAsync();
                 }

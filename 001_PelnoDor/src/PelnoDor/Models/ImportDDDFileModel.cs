@@ -16,7 +16,7 @@ namespace PelnoDor.Models
     public class ImportDDDFileModel
     {
         public event Action ProgressChanged;
-        public event Action ImportCompteted;
+        public event Action ImportCompleted;
         public event Action<string> ImportFailed;
         private readonly IStorageService storageService;
         private Task task;
@@ -72,9 +72,9 @@ namespace PelnoDor.Models
             handler();
         }
 
-        protected virtual void OnImportCompteted()
+        protected virtual void OnImportCompleted()
         {
-            var handler = ImportCompteted;
+            var handler = ImportCompleted;
             if (ReferenceEquals(handler, null)) return;
             handler();
         }
@@ -98,7 +98,7 @@ namespace PelnoDor.Models
         {
             // The continuation runs after Import however it ended, and marks the model completed
             // once more.
-            task = Task.Factory.StartNew(Import).ContinueWith(t => DisposeWriteCard(t));
+            task = Task.Factory.StartNew(Import).ContinueWith(t => ImportFinished(t));
         }
 
         private void Import()
@@ -134,7 +134,7 @@ namespace PelnoDor.Models
                 Completed = true;
                 CurrentProgress = UIConstans.MaxProgress;
                 ProgressMessage = "Импорт файла отменен.";
-                OnImportCompteted();
+                OnImportCompleted();
                 return;
             }
             catch (Exception e)
@@ -150,7 +150,7 @@ namespace PelnoDor.Models
             ProgressMessage = this.Canceled ? "Импорт файла отменен." : "Импорт файла выполнен успешно.";
             CancelEnabled = false;
             Completed = true;
-            OnImportCompteted();
+            OnImportCompleted();
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace PelnoDor.Models
             return true;
         }
 
-        private void DisposeWriteCard(Task t)
+        private void ImportFinished(Task t)
         {
             Completed = true;
             OnProgressChanged();

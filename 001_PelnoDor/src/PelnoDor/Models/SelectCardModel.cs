@@ -188,7 +188,7 @@ namespace PelnoDor.Models
 					reader.Connect(selectedReader.Name);
 
 					progressChanged("Проверка PIN кода ...");
-					reader.Virify(Pin);
+					reader.Verify(Pin);
 					// Setting Pin clears status, so the result message must be assigned after it.
 					Pin = string.Empty;
 					status = "Проверка завершена ...";
@@ -466,9 +466,9 @@ namespace PelnoDor.Models
 			private void UpdateReader(Reader readerStateInfo, PCSC.SCARD_READERSTATE readerState)
 			{
 				// Only the PRESENT bit is used; other state bits are ignored.
-				var sate = (SCARD_CARD_STATE)readerState.m_dwEventState;
+				var state = (SCARD_CARD_STATE)readerState.m_dwEventState;
 				// ... обновляем наличие карты в ридере ...
-				readerStateInfo.CardPresent = (sate & SCARD_CARD_STATE.PRESENT) == SCARD_CARD_STATE.PRESENT;
+				readerStateInfo.CardPresent = (state & SCARD_CARD_STATE.PRESENT) == SCARD_CARD_STATE.PRESENT;
 			}
 		}
 	}

@@ -86,13 +86,13 @@ namespace PelnoDor.Models
         {
             private TasksListModel model;
             public ColumnHeader(TasksListModel model, string name, 
-                Comparison<TaskModel> ascendingComparision, 
-                Comparison<TaskModel> descendingComparision,
+                Comparison<TaskModel> ascendingComparison, 
+                Comparison<TaskModel> descendingComparison,
                 double minWidth, double maxWidth)
             {
                 this.model = model;
-                this.ascendingComparision = ascendingComparision;
-                this.descendingComparision = descendingComparision;
+                this.ascendingComparison = ascendingComparison;
+                this.descendingComparison = descendingComparison;
                 Name = name;
                 MinWidth = minWidth;
                 MaxWidth = maxWidth;
@@ -101,9 +101,9 @@ namespace PelnoDor.Models
             /// Defaults the width limits to 50 and 350.
             /// </summary>
             public ColumnHeader(TasksListModel model, string name, 
-                Comparison<TaskModel> ascendingComparision, 
-                Comparison<TaskModel> descendingComparision) :
-                this(model, name, ascendingComparision, descendingComparision, 50, 350)
+                Comparison<TaskModel> ascendingComparison, 
+                Comparison<TaskModel> descendingComparison) :
+                this(model, name, ascendingComparison, descendingComparison, 50, 350)
             {
                 
             }
@@ -114,8 +114,8 @@ namespace PelnoDor.Models
                 get { return sortDirection; } 
                 set { if (sortDirection == value) return; sortDirection = value; RaisePropertyChanged(() => SortDirection); }
             }
-            private Comparison<TaskModel> ascendingComparision;
-            private Comparison<TaskModel> descendingComparision;
+            private Comparison<TaskModel> ascendingComparison;
+            private Comparison<TaskModel> descendingComparison;
 
             /// <summary>
             /// Falls back to the descending comparison when the direction is None or unknown. Only
@@ -130,13 +130,13 @@ namespace PelnoDor.Models
                         case ColumnSortDirection.None:
                             break;
                         case ColumnSortDirection.Ascending:
-                            return ascendingComparision;
+                            return ascendingComparison;
                         case ColumnSortDirection.Descending:
-                            return descendingComparision;
+                            return descendingComparison;
                         default:
                             break;
                     }
-                    return descendingComparision;
+                    return descendingComparison;
                 }
             }
 

@@ -38,7 +38,7 @@ namespace TorteVo.Client
         #endregion Members
 
         public event Action ProgressChanged;
-        public event Action ReadCompteted;
+        public event Action ReadCompleted;
         public event Action<string> ReadFailed;
 
         protected virtual void OnProgressChanged()
@@ -48,9 +48,9 @@ namespace TorteVo.Client
             handler();
         }
 
-        protected virtual void OnReadCompteted()
+        protected virtual void OnReadCompleted()
         {
-            var handler = ReadCompteted;
+            var handler = ReadCompleted;
             if (handler == null) return;
             handler();
         }
@@ -144,7 +144,7 @@ namespace TorteVo.Client
                         CancelEnabled = false;
                         Completed = true;
 
-                        OnReadCompteted();
+                        OnReadCompleted();
                         return;
                     }
                     writer.Complete();
@@ -164,7 +164,7 @@ namespace TorteVo.Client
                 CancelEnabled = false;
                 Completed = true;
 
-                OnReadCompteted();
+                OnReadCompleted();
             }
             catch (InvalidOperationException ex)
             {
@@ -251,13 +251,13 @@ namespace TorteVo.Client
 
             OnChanged();
 
-            byte[] eFAppliccationIdentificationDriver;
+            byte[] eFApplicationIdentificationDriver;
 
-            if (!WriteCardFileAndSign(writer, SmartCardFiles.EF_Application_Identification_Driver, out eFAppliccationIdentificationDriver))
+            if (!WriteCardFileAndSign(writer, SmartCardFiles.EF_Application_Identification_Driver, out eFApplicationIdentificationDriver))
                 return false;
 
             // These counts size the five files below, so this file must be read before them.
-            var eFApplicationIdentification = new EF_Application_Identification_Driver(eFAppliccationIdentificationDriver, converter);
+            var eFApplicationIdentification = new EF_Application_Identification_Driver(eFApplicationIdentificationDriver, converter);
 
             if (!WriteCardFile(writer, SmartCardFiles.EF_Card_CertificateGOST)) return false;
 
